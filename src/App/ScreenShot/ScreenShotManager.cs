@@ -1,5 +1,5 @@
 using KeypadUtility.Common;
-using KeypadUtility.Common.Const;
+using static KeypadUtility.Common.Const;
 using KeypadUtility.Properties;
 using System;
 using System.Collections.Generic;

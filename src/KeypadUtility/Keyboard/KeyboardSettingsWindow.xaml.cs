@@ -9,7 +9,7 @@ using System.Windows.Markup;
 using WinForms = System.Windows.Forms;
 
 using KeypadUtility.Common;
-using KeypadUtility.Common.Const;
+using static KeypadUtility.Common.Const;
 using KeypadUtility.PenButton;
 using KeypadUtility.PenButton.PenButtonSwitch;
 

@@ -81,7 +81,7 @@ namespace KeypadUtility.ScreenShot
             try
             {
                 var builder = new StringBuilder(PAINT_TOOL_BUFFER_SIZE);
-                Win32API.GetPrivateProfileString(PROFILE_SCREENSHOT, PROFILE_APPLICATION, DEFAULT_PAINT_TOOL, builder, (uint)builder.Capacity, @"vtusetting.ini");
+                Win32API.GetPrivateProfileString(PROFILE_SCREENSHOT, PROFILE_APPLICATION, DEFAULT_PAINT_TOOL, builder, (uint)builder.Capacity, AppSettingManager.IniFilePath);
                 Application = builder.ToString();
             }
             catch

@@ -232,6 +232,12 @@ namespace KeypadUtility.Keyboard
 
         public void mouseRButtonClick()
         {
+            INPUT[] inp = new INPUT[2];
+            inp[0] = createMouseRDown();
+            inp[1] = createMouseRUp();
+
+
+            excuteEvent(inp);
         }
 
         private void excuteEvent(INPUT[] inp)

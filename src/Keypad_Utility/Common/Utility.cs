@@ -70,6 +70,7 @@ namespace KeypadUtility.Common {
             using (var bitmap = new Bitmap(rect.right - rect.left, rect.bottom - rect.top))
             using (var graphics = Graphics.FromImage(bitmap)) {
                 graphics.CopyFromScreen(rect.left, rect.top, 0, 0, bitmap.Size);
+                // 保存形式は PNG のみ
                 bitmap.Save(Path.Combine(dir, nameWithoutExtension + GetImageFormatExtension(format)),
                             System.Drawing.Imaging.ImageFormat.Png);
             }

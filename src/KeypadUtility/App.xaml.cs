@@ -252,6 +252,11 @@ namespace KeypadUtility
                     hasGotMutex = false;
                 }
             }
+            // 前回のプロセスが解放せずに終了した場合も、Mutexは取得できている
+            catch (AbandonedMutexException)
+            {
+                hasGotMutex = true;
+            }
             catch { }
             return hasGotMutex;
         }

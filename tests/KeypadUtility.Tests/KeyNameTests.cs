@@ -15,6 +15,17 @@ namespace KeypadUtility.Tests
         }
 
         [Fact]
+        public void EveryKeyKeepsItsPlaceWhenAnEntryCannotBeRead()
+        {
+            // Mono has no kernel32, so here reading each [ShortcutKeyN] entry fails
+            var model = new KeyViewModel();
+            model.Restore();
+
+            Assert.Equal(20, model.KeyItems.Count);
+            Assert.Equal(19, model.KeyItems[19].Info.type);
+        }
+
+        [Fact]
         public void UnknownKeyCodeIsLeftOutOfTheName()
         {
             var model = new KeyViewModel();

@@ -100,6 +100,8 @@ namespace KeypadUtility.ScreenShot
             {
                 try
                 {
+                    // ディレクトリを再作成した時は前のウォッチャーを破棄する
+                    _watcher?.Dispose();
                     _watcher = new FileSystemWatcher(ImageSaveDir, SearchPattern);
                     _watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
                     _watcher.Changed += OnChanged;

@@ -49,6 +49,8 @@ namespace KeypadUtility.Common
         static bool _initialized = false;
 
         static Dictionary<Keyboard.KeyViewModel.CLIENTINFO, GCHandle> _callbackList = new Dictionary<Keyboard.KeyViewModel.CLIENTINFO, GCHandle>();
+        // ボタンのコールバックは状態取得のコールバックと同じ情報でも別に保持する
+        static Dictionary<Keyboard.KeyViewModel.CLIENTINFO, GCHandle> _buttonCallbackList = new Dictionary<Keyboard.KeyViewModel.CLIENTINFO, GCHandle>();
 
         /// <summary>このクラスを初期化します。</summary>
         public static void InitVirtualKey()
@@ -66,6 +68,11 @@ namespace KeypadUtility.Common
                 kvp.Value.Free();
             }
             _callbackList.Clear();
+            foreach (KeyValuePair<Keyboard.KeyViewModel.CLIENTINFO, GCHandle> kvp in _buttonCallbackList)
+            {
+                kvp.Value.Free();
+            }
+            _buttonCallbackList.Clear();
 
             try
             {
@@ -137,16 +144,16 @@ namespace KeypadUtility.Common
         {
             if (_initialized)
             {
-                if (_callbackList.ContainsKey(info))
+                if (_buttonCallbackList.ContainsKey(info))
                 {
-                    var gchColbackBK = _callbackList[info];
-                    _callbackList[info].Free();
-                    _callbackList.Remove(info);
+                    var gchColbackBK = _buttonCallbackList[info];
+                    _buttonCallbackList[info].Free();
+                    _buttonCallbackList.Remove(info);
                 }
 
                 IntPtr ptr = Marshal.GetFunctionPointerForDelegate(callback);
                 var gch = GCHandle.Alloc(callback);
-                _callbackList.Add(info, gch);
+                _buttonCallbackList.Add(info, gch);
 
                 SetButtonCallback(ptr);
             }

@@ -464,6 +464,7 @@ namespace KeypadUtility.Keyboard
 
         private void KeyboardWindow_Closed(object sender, EventArgs e)
         {
+            SystemEvents.DisplaySettingsChanged -= DisplaySettingChanged;
             Common.VirtualKeyManager.SetWindowShowState(Common.Const.ClientType.TYPE_KEYBOARD_KEY_LAYER, false);
         }
         #endregion

@@ -378,8 +378,9 @@ namespace KeypadUtility.Common {
 
         private DpiScalling GetDpiScalling() {
             WindowInteropHelper windowHelper = new WindowInteropHelper(this);
-            var gp = System.Drawing.Graphics.FromHwnd(windowHelper.Handle);
-            return new DpiScalling { X = gp.DpiX / Const.BASE_DPI, Y = gp.DpiY / Const.BASE_DPI };
+            using (var gp = System.Drawing.Graphics.FromHwnd(windowHelper.Handle)) {
+                return new DpiScalling { X = gp.DpiX / Const.BASE_DPI, Y = gp.DpiY / Const.BASE_DPI };
+            }
         }
 
         /// <summary>

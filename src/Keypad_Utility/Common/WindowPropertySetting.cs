@@ -61,6 +61,10 @@ namespace KeypadUtility.Common {
             try {
                 if (File.Exists(configFileName)) {
                     File.Delete(configFileName);
+                    // 壊れた設定を読み直してから、もう一度登録する
+                    Settings.Default.Reload();
+                    WriteWindowState(type, state);
+                    return;
                 }
             } catch {
             }
@@ -111,6 +115,10 @@ namespace KeypadUtility.Common {
             try {
                 if (File.Exists(configFileName)) {
                     File.Delete(configFileName);
+                    // 壊れた設定を読み直してから、もう一度登録する
+                    Settings.Default.Reload();
+                    WriteWindowPosition(type, x, y);
+                    return;
                 }
             } catch {
             }
@@ -131,6 +139,9 @@ namespace KeypadUtility.Common {
             try {
                 if (File.Exists(configFileName)) {
                     File.Delete(configFileName);
+                    // 壊れた設定を読み直してから、もう一度登録する
+                    Settings.Default.Reload();
+                    WriteOrientation(isLandscape);
                 }
             } catch {
             }

@@ -178,7 +178,7 @@ namespace KeypadUtility.Keyboard
                 {
                     if (!ReadButtonInfoFromIni(i, AppSettingManager.IniFilePath))
                     {
-                        return;
+                        continue;
                     }
                 }
             }
@@ -193,7 +193,7 @@ namespace KeypadUtility.Keyboard
             {
                 if (!ReadButtonInfoFromIni(i, AppSettingManager.DefaultIniFilePath))
                 {
-                    return;
+                    continue;
                 }
             }
         }
@@ -202,10 +202,10 @@ namespace KeypadUtility.Keyboard
         bool ReadButtonInfoFromIni(int index, string filePath)
         {
             KeyButtonItem item = null;
+            StringBuilder value = new StringBuilder(TMP_BUFFER);
             try
             {
                 string sec = PROFILE_SHORTCUT_KEY_ + (index + 1);
-                StringBuilder value = new StringBuilder(TMP_BUFFER);
 
                 Win32API.GetPrivateProfileString(sec, PROFILE_SHORTCUT_VALUE, "", value, (uint)value.Capacity, filePath);
                 string name = KeyCodeToKeyName(value.ToString());
@@ -215,6 +215,8 @@ namespace KeypadUtility.Keyboard
             }
             catch
             {
+                // キー名にできなくても、後ろのキーの位置がずれないように名前なしで残す
+                KeyItems.Add(new KeyButtonItem(index, "", value.ToString(), EXTRAINFO));
                 return false;
             }
 
@@ -278,7 +280,7 @@ namespace KeypadUtility.Keyboard
                 {
                     keysName = AddKeyName(keysName, keyUnit);
                 }
-                target = target.Remove(target.IndexOf("["), target.IndexOf("]") + 1);
+                target = target.Remove(target.IndexOf("["), target.IndexOf("]") - target.IndexOf("[") + 1);
             }
             return keysName;
         }

@@ -41,7 +41,7 @@ namespace KeypadUtility.Keyboard
         private const string NAME_WHEEL_R = "WHEEL R";
 
         private const int WM_MOUSEMOVE = 0x0200;
-        private const int WM_POINTERUP = 0x024A;
+        private const int WM_POINTERLEAVE = 0x024A;
         private const uint MOUSEEVENTF_LEFTUP = 0x0004;
 
         public MouseKeyWindow()
@@ -131,7 +131,7 @@ namespace KeypadUtility.Keyboard
                     VirtualKeyManager.SetWindowShowState(Const.ClientType.TYPE_MOUSE_KEY_LAYER, true);
                     break;
 
-                case WM_POINTERUP:
+                case WM_POINTERLEAVE:
                     VirtualKeyManager.SetWindowShowState(Const.ClientType.TYPE_MOUSE_KEY_LAYER, true);
                     Win32API.INPUT[] inpUp = {new Win32API.INPUT {
                         mi = new Win32API.MOUSEINPUT {

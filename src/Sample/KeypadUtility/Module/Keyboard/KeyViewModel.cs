@@ -176,10 +176,7 @@ namespace KeypadUtility.Keyboard
             {
                 for (int i = 0; i < MAX_INDEX; i++)
                 {
-                    if (!ReadButtonInfoFromIni(i, AppSettingManager.IniFilePath))
-                    {
-                        continue;
-                    }
+                    ReadButtonInfoFromIni(i, AppSettingManager.IniFilePath);
                 }
             }
         }
@@ -191,10 +188,7 @@ namespace KeypadUtility.Keyboard
             // read ini file.
             for (int i = 0; i < MAX_INDEX; i++)
             {
-                if (!ReadButtonInfoFromIni(i, AppSettingManager.DefaultIniFilePath))
-                {
-                    continue;
-                }
+                ReadButtonInfoFromIni(i, AppSettingManager.DefaultIniFilePath);
             }
         }
 

@@ -16,7 +16,7 @@ namespace KeypadUtility
     /// </summary>
     public partial class App : Application
     {
-        public enum ShowWindowAyncCommand
+        public enum ShowWindowAsyncCommand
         {
             SW_FORCEMINIMIZE = 11,
             SW_RESTORE = 9
@@ -270,7 +270,7 @@ namespace KeypadUtility
             IntPtr targetWindow = FindWindow(null, "VirtualKeyUtilitiy");
             if (IsIconic(targetWindow))
             {
-                ShowWindowAsync(targetWindow, (int)ShowWindowAyncCommand.SW_RESTORE);
+                ShowWindowAsync(targetWindow, (int)ShowWindowAsyncCommand.SW_RESTORE);
             }
             SetForegroundWindow(targetWindow);
         }

@@ -186,9 +186,9 @@ namespace KeypadUtility.Common {
         /// </summary>
         private void SetWindowNoActive() {
             var windowHelper = new WindowInteropHelper(this);
-            Win32API.SetWindowLong(windowHelper.Handle, Win32API.GWLPARAM_EXSTYLE,
-                                   Win32API.GetWindowLong(windowHelper.Handle, Win32API.GWLPARAM_EXSTYLE) |
-                                   Win32API.WSEX_NOACTIVATE);
+            Win32API.SetWindowLong(windowHelper.Handle, Win32API.GWL_EXSTYLE,
+                                   Win32API.GetWindowLong(windowHelper.Handle, Win32API.GWL_EXSTYLE) |
+                                   Win32API.WS_EX_NOACTIVATE);
         }
 
         #endregion 

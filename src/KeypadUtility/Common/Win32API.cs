@@ -14,8 +14,8 @@ namespace KeypadUtility.Common {
         private const string DLL_KERNEL32 = "kernel32.dll";
         private const string DLL_WINMM = "winmm.dll";
 
-        public const int GWLPARAM_EXSTYLE = -20;
-        public const int WSEX_NOACTIVATE = 0x08000000;
+        public const int GWL_EXSTYLE = -20;
+        public const int WS_EX_NOACTIVATE = 0x08000000;
 
         public const int SW_SHOWMINNOACTIVE = 7;
         public const int SW_SHOWNOACTIVATE = 4;

@@ -114,7 +114,7 @@ namespace KeypadUtility.Common {
         /// <param name="init">既定マージン読込フラグ</param>
         public void LocateDefaultPosition(bool init) {
             var screenSize = this.GetScreenSize();
-            var dpi = this.GetDpiScalling();
+            var dpi = this.GetDpiScaling();
             this.AdjustWindowSize(screenSize, dpi);
             if (init) {
                 this.ReadDefaultMargin();
@@ -127,7 +127,7 @@ namespace KeypadUtility.Common {
         /// </summary>
         public void LocateResolutionAdjustedPosition() {
             var screenSize = this.GetScreenSize();
-            var dpi = this.GetDpiScalling();
+            var dpi = this.GetDpiScaling();
             this.AdjustWindowSize(screenSize, dpi);
             this.AdjustWindowPosition(screenSize, dpi);
         }
@@ -260,7 +260,7 @@ namespace KeypadUtility.Common {
         private void Window_LocationChanged(object sender, EventArgs e) {
             // Initialize 中の動作回避
             this.Dispatcher.BeginInvoke((Action) (() => {
-                var dpi = this.GetDpiScalling();
+                var dpi = this.GetDpiScaling();
                 this._left = this.Left * dpi.X - this._windowsDisplaySettingManager.InternalLeftTop.X;
                 this._top = this.Top * dpi.Y - this._windowsDisplaySettingManager.InternalLeftTop.Y;
 
@@ -286,7 +286,7 @@ namespace KeypadUtility.Common {
         /// </summary>
         /// <param name="screenSize">画面サイズ</param>
         /// <param name="dpiScaling">適用ディスプレイdpi拡大率</param>
-        private void AdjustWindowSize(Size screenSize, DpiScalling dpiScaling) {
+        private void AdjustWindowSize(Size screenSize, DpiScaling dpiScaling) {
             if (this.IsLandscape) {
                 //横画面時
                 this.Width = (this._defaultWindowWidth * (screenSize.Width / Const.DEFAULT_DISP_WIDTH))
@@ -309,7 +309,7 @@ namespace KeypadUtility.Common {
         }
 
         private void SetWindowDefaultPosition(
-            Size screenSize, DpiScalling dpi) {
+            Size screenSize, DpiScaling dpi) {
             var pos = this.GetWindowPosition(screenSize);
             this.Left = (pos.X + this._windowsDisplaySettingManager.InternalLeftTop.X) / dpi.X;
             this.Top = (pos.Y + this._windowsDisplaySettingManager.InternalLeftTop.Y) / dpi.Y;
@@ -338,7 +338,7 @@ namespace KeypadUtility.Common {
         /// </summary>
         /// <param name="screenSize">画面サイズ</param>
         /// <param name="dpi">適用ディプレイdpi拡大率</param>
-        private void AdjustWindowPosition(Size screenSize, DpiScalling dpi) {
+        private void AdjustWindowPosition(Size screenSize, DpiScaling dpi) {
             var rate = screenSize.Width / this._dispWidth;
             var left = this._left * rate;
             rate = screenSize.Height / this._dispHeight;
@@ -376,10 +376,10 @@ namespace KeypadUtility.Common {
             return screen;
         }
 
-        private DpiScalling GetDpiScalling() {
+        private DpiScaling GetDpiScaling() {
             WindowInteropHelper windowHelper = new WindowInteropHelper(this);
             using (var gp = System.Drawing.Graphics.FromHwnd(windowHelper.Handle)) {
-                return new DpiScalling { X = gp.DpiX / Const.BASE_DPI, Y = gp.DpiY / Const.BASE_DPI };
+                return new DpiScaling { X = gp.DpiX / Const.BASE_DPI, Y = gp.DpiY / Const.BASE_DPI };
             }
         }
 
@@ -433,7 +433,7 @@ namespace KeypadUtility.Common {
 
             var lt = elem.TranslatePoint(new Point(0, 0), this);
             var rd = elem.TranslatePoint(new Point(elem.ActualWidth, elem.ActualHeight), this);
-            var dpi = this.GetDpiScalling();
+            var dpi = this.GetDpiScaling();
 
             size = new Size(
                 (rd.X - lt.X) * dpi.X * 2,
@@ -474,7 +474,7 @@ namespace KeypadUtility.Common {
 
         #region Structs
 
-        private struct DpiScalling {
+        private struct DpiScaling {
             public double X;
             public double Y;
         }

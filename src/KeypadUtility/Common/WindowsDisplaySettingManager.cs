@@ -190,12 +190,12 @@ namespace KeypadUtility.Common
 
         public bool IsInternalDisplayLandscape()
         {
-            bool isWidthLager = true;
+            bool isWidthLarger = true;
             if (_windowShowScreen != null)
             {
-                isWidthLager = 0 <= _windowShowScreen.Bounds.Width - _windowShowScreen.Bounds.Height;
+                isWidthLarger = 0 <= _windowShowScreen.Bounds.Width - _windowShowScreen.Bounds.Height;
             }
-            return isWidthLager;
+            return isWidthLarger;
         }
 
         public void SetDisplayInfo(WindowCollection windowList)

@@ -160,7 +160,7 @@ namespace KeypadUtility.Keyboard
         #region // instance       
         public ObservableCollection<KeyButtonItem> KeyItems { get { return _keyItems;}}
 
-        Dictionary<string, BaseKeyboardLayout> _dics = new Dictionary<string, BaseKeyboardLayout>();
+        Dictionary<string, BaseKeyboardLayout> _keyboardLayouts = new Dictionary<string, BaseKeyboardLayout>();
         ObservableCollection<KeyButtonItem> _keyItems = new ObservableCollection<KeyButtonItem>();
         #endregion // instance
 
@@ -232,11 +232,11 @@ namespace KeypadUtility.Keyboard
 
         public bool TryGetKeyName(int code, out string keyName)
         {
-            string currentCoulutureName = InputLanguage.CurrentInputLanguage.Culture.TwoLetterISOLanguageName;
+            string currentCultureName = InputLanguage.CurrentInputLanguage.Culture.TwoLetterISOLanguageName;
             BaseKeyboardLayout keyboard;
-            if (!_dics.TryGetValue(currentCoulutureName, out keyboard))
+            if (!_keyboardLayouts.TryGetValue(currentCultureName, out keyboard))
             {
-                keyboard = KeyboardLayoutFactory.CreateKeyboard(currentCoulutureName);
+                keyboard = KeyboardLayoutFactory.CreateKeyboard(currentCultureName);
             }
 
             if(keyboard.TryGetKeyName(code, out keyName))
@@ -249,11 +249,11 @@ namespace KeypadUtility.Keyboard
 
         public BaseKeyboardLayout.KeyboardLayout GetKeyboardLayoutFromKeyName(string keyName)
         {
-            string currentCoulutureName = InputLanguage.CurrentInputLanguage.Culture.TwoLetterISOLanguageName;
+            string currentCultureName = InputLanguage.CurrentInputLanguage.Culture.TwoLetterISOLanguageName;
             BaseKeyboardLayout keyboard;
-            if (!_dics.TryGetValue(currentCoulutureName, out keyboard))
+            if (!_keyboardLayouts.TryGetValue(currentCultureName, out keyboard))
             {
-                keyboard = KeyboardLayoutFactory.CreateKeyboard(currentCoulutureName);
+                keyboard = KeyboardLayoutFactory.CreateKeyboard(currentCultureName);
             }
 
             return keyboard.GetKeyboardLayoutFromKeyName(keyName);

@@ -192,9 +192,9 @@ namespace KeypadUtility.Keyboard
             {
                 do
                 {
-                    string siteRegKeyCode = @"(\" + "[" + @")(?<KeyCode>.+?)(\" + "]" + @")";
-                    string siteSearchedKeyCode = Regex.Match(keyValueList, siteRegKeyCode).Groups["KeyCode"].Value;
-                    id = int.Parse(siteSearchedKeyCode);
+                    string regKeyCode = @"(\" + "[" + @")(?<KeyCode>.+?)(\" + "]" + @")";
+                    string searchedKeyCode = Regex.Match(keyValueList, regKeyCode).Groups["KeyCode"].Value;
+                    id = int.Parse(searchedKeyCode);
 
                     switch (id)
                     {

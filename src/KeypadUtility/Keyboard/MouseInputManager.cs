@@ -164,7 +164,7 @@ namespace KeypadUtility.Keyboard
             INPUT[] inp = new INPUT[1];
             inp[0] = createMouseLDown();
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseLButtonUp()
@@ -172,7 +172,7 @@ namespace KeypadUtility.Keyboard
             INPUT[] inp = new INPUT[1];
             inp[0] = createMouseLUp();
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseLButtonClick()
@@ -181,7 +181,7 @@ namespace KeypadUtility.Keyboard
             inp[0] = createMouseLDown();
             inp[1] = createMouseLUp();
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseMButtonDown()
@@ -190,7 +190,7 @@ namespace KeypadUtility.Keyboard
             inp[0] = createMouseMDown();
 
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseMButtonUp()
@@ -199,7 +199,7 @@ namespace KeypadUtility.Keyboard
             inp[0] = createMouseMUp();
 
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseMButtonClick()
@@ -209,7 +209,7 @@ namespace KeypadUtility.Keyboard
             inp[1] = createMouseMUp();
 
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseRButtonDown()
@@ -218,7 +218,7 @@ namespace KeypadUtility.Keyboard
             inp[0] = createMouseRDown();
 
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseRButtonUp()
@@ -227,7 +227,7 @@ namespace KeypadUtility.Keyboard
             inp[0] = createMouseRUp();
 
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
         public void mouseRButtonClick()
@@ -237,10 +237,10 @@ namespace KeypadUtility.Keyboard
             inp[1] = createMouseRUp();
 
 
-            excuteEvent(inp);
+            executeEvent(inp);
         }
 
-        private void excuteEvent(INPUT[] inp)
+        private void executeEvent(INPUT[] inp)
         {
             SendInput(inp.Length, ref inp[0], Marshal.SizeOf(inp[0]));
             System.Threading.Thread.Sleep(1000);    // for animation

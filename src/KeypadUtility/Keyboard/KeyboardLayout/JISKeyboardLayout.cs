@@ -11,13 +11,13 @@ namespace KeypadUtility.Keyboard.KeyboardLayout
 		public JISKeyboardLayout()
 		{
 			// KeyboardLayoutList初期化
-			InitailizeKeyboardList();
+			InitializeKeyboardList();
 		}
 
 		/// <summary>
 		/// キーボード配列リストを初期化
 		/// </summary>
-		private void InitailizeKeyboardList()
+		private void InitializeKeyboardList()
 		{
 			KeyboardLayoutList = new List<KeyboardLayout>()
             {

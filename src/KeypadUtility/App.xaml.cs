@@ -24,7 +24,7 @@ namespace KeypadUtility
 
         private const string DLL_USER32 = "user32.dll";
 
-        private Mutex mutex = new Mutex(false, "VirtualKeyUtilitiy");
+        private Mutex mutex = new Mutex(false, Const.APP_NAME);
 
         // ウィンドウ状態を復元する前の待機時間
         private const int WINDOWSTATE_INIT_TIMER = 1000;
@@ -267,7 +267,7 @@ namespace KeypadUtility
         private void ShowSameApp()
         {
             // 2重起動を防ぐため起動されているウインドウを探してアクティブにする
-            IntPtr targetWindow = FindWindow(null, "VirtualKeyUtilitiy");
+            IntPtr targetWindow = FindWindow(null, Const.WINDOW_TITLE);
             if (IsIconic(targetWindow))
             {
                 ShowWindowAsync(targetWindow, (int)ShowWindowAsyncCommand.SW_RESTORE);

@@ -192,7 +192,7 @@ namespace KeypadUtility.Keyboard
             {
                 do
                 {
-                    string regKeyCode = @"(\" + "[" + @")(?<KeyCode>.+?)(\" + "]" + @")";
+                    string regKeyCode = @"(\" + PARENTHESIS_OPEN + @")(?<KeyCode>.+?)(\" + PARENTHESIS_CLOSE + @")";
                     string searchedKeyCode = Regex.Match(keyValueList, regKeyCode).Groups["KeyCode"].Value;
                     id = int.Parse(searchedKeyCode);
 
@@ -410,7 +410,7 @@ namespace KeypadUtility.Keyboard
             }
 
             // 1ストローク設定初期化
-            PenButtonSettingComboBox.SelectedIndex = 0;
+            PenButtonSettingComboBox.SelectedIndex = PEN_BUTTON_INDEX_OFF;
 
             // 不透明設定初期化
             OpacityEnabled.IsChecked = true;

@@ -88,7 +88,7 @@ namespace KeypadUtility.Keyboard
         /// </summary>
         protected override void Initialize()
         {
-            WindowMarginDirection = WindowMarginDirection.LeftBottom;
+            WindowMarginDirection = DIRECTION;
 
             // 呼び出し元も実行
             base.Initialize();

@@ -58,7 +58,7 @@ namespace KeypadUtility.Keyboard.KeyboardLayout
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.ControlKey, keyName=KEY_CTRL, inputText = new List<string>(){KEY_CTRL, KEY_CONTROLKEY} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.LControlKey, keyName=KEY_L_CTRL, inputText = new List<string>(){KEY_L_CTRL, KEY_L_CONTROLKEY} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.RControlKey, keyName=KEY_R_CTRL, inputText = new List<string>(){KEY_R_CTRL, KEY_R_CONTROLKEY} },
-				new KeyboardLayout{ keysCode=-91, keyName=KEY_WIN, inputText = new List<string>(){KEY_WIN} },
+				new KeyboardLayout{ keysCode=KEY_CODE_WIN, keyName=KEY_WIN, inputText = new List<string>(){KEY_WIN} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.LWin, keyName=KEY_L_WIN, inputText = new List<string>(){KEY_L_WIN, KEY_LWIN} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.RWin, keyName=KEY_R_WIN, inputText = new List<string>(){KEY_R_WIN, KEY_RWIN} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.Alt, keyName=KEY_ALT, inputText = new List<string>(){KEY_ALT} },
@@ -101,7 +101,7 @@ namespace KeypadUtility.Keyboard.KeyboardLayout
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.Oemcomma, keyName=",", inputText = new List<string>(){",", KEY_OEM_COMMA} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.OemPeriod, keyName=".", inputText = new List<string>(){".", KEY_OEM_PERIOD} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.Oem2, keyName="/", inputText = new List<string>(){"/", KEY_OEM_2, KEY_OEM_QUESTION} },
-				new KeyboardLayout{ keysCode=226, keyName=@"\", inputText = new List<string>(){KEY_OEM_102, KEY_OEM_BACKSLASH} },
+				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.Oem102, keyName=@"\", inputText = new List<string>(){KEY_OEM_102, KEY_OEM_BACKSLASH} },
 
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.PrintScreen, keyName=KEY_PRTSC,       inputText = new List<string>(){KEY_PRTSC, KEY_PRINTSCREEN, KEY_SNAPSHOT} },
 				new KeyboardLayout{ keysCode=(int)System.Windows.Forms.Keys.Scroll, keyName=KEY_SCRLK,       inputText = new List<string>(){KEY_SCRLK, KEY_SCROLL} },

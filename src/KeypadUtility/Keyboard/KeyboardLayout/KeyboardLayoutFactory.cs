@@ -4,7 +4,7 @@ namespace KeypadUtility.Keyboard.KeyboardLayout
     {
         public static BaseKeyboardLayout CreateKeyboard(string lang)
         {
-            if (lang == ("en"))
+            if (lang == BaseKeyboardLayout.KEYBOARD_CODE_ENGLISH)
                 return new USKeyboardLayout();
             return new JISKeyboardLayout();
 

@@ -24,7 +24,7 @@ namespace KeypadUtility.Keyboard.KeyboardLayout
                 new KeyboardLayout() {keysCode = 17, keyName = KEY_CTRL, inputText = new List<string> { KEY_CTRL, KEY_CONTROLKEY } },
                 new KeyboardLayout() {keysCode = 162, keyName = KEY_L_CTRL, inputText = new List<string> { KEY_L_CTRL, KEY_L_CONTROLKEY } },
                 new KeyboardLayout() {keysCode = 163, keyName = KEY_R_CTRL, inputText = new List<string> { KEY_R_CTRL, KEY_R_CONTROLKEY } },
-                new KeyboardLayout() {keysCode = -91, keyName = KEY_WIN, inputText = new List<string> { KEY_WIN } },
+                new KeyboardLayout() {keysCode = KEY_CODE_WIN, keyName = KEY_WIN, inputText = new List<string> { KEY_WIN } },
                 new KeyboardLayout() {keysCode = 91, keyName = KEY_L_WIN, inputText = new List<string> { KEY_L_WIN, KEY_LWIN } },
                 new KeyboardLayout() {keysCode = 92, keyName = KEY_R_WIN, inputText = new List<string> { KEY_R_WIN, KEY_RWIN } },
                 new KeyboardLayout() {keysCode = 262144, keyName = KEY_ALT, inputText = new List<string> { KEY_ALT } },

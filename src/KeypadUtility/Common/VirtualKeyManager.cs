@@ -119,7 +119,6 @@ namespace KeypadUtility.Common
             {
                 if (_callbackList.ContainsKey(info))
                 {
-                    var gchColbackBK = _callbackList[info];
                     _callbackList[info].Free();
                     _callbackList.Remove(info);
                 }
@@ -146,7 +145,6 @@ namespace KeypadUtility.Common
             {
                 if (_buttonCallbackList.ContainsKey(info))
                 {
-                    var gchColbackBK = _buttonCallbackList[info];
                     _buttonCallbackList[info].Free();
                     _buttonCallbackList.Remove(info);
                 }

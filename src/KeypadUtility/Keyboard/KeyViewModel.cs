@@ -266,7 +266,7 @@ namespace KeypadUtility.Keyboard
             string targetPattern = @"(\[)(?<KeyCode>.+?)(\])";
             string keyStr = "";
             int keyCode = 0;
-            for (string target = string.Copy(keysCodeParam); target.Contains("["); )
+            for (string target = keysCodeParam; target.Contains("["); )
             {
                 keyStr = System.Text.RegularExpressions.Regex.Match(target, targetPattern).Groups["KeyCode"].Value;
                 int.TryParse(keyStr, out keyCode);

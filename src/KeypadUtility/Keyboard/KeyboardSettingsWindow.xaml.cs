@@ -476,9 +476,7 @@ namespace KeypadUtility.Keyboard
                 _keyDownCheck = true;
             }
 
-            // キーコードから接頭語(ALT+Dなどの"ALT+")を削除した変数
-            WinForms.Keys RemovedKeyCode = tempKeysCode;
-            switch (RemovedKeyCode)
+            switch (tempKeysCode)
             {
                 // 修飾キー
                 case WinForms.Keys.ShiftKey:
@@ -527,9 +525,7 @@ namespace KeypadUtility.Keyboard
                 return;
             }
 
-            // キーコードから接頭語(ALT+Dなどの"ALT+")を削除した変数
-            WinForms.Keys RemovedKeyCode = tempKeysCode;
-            switch (RemovedKeyCode)
+            switch (tempKeysCode)
             {
                 case WinForms.Keys.Snapshot:
                     _keyDownCheck = true;

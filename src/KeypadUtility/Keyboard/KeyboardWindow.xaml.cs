@@ -132,13 +132,13 @@ namespace KeypadUtility.Keyboard
             // 横表示
             if (IsLandscape)
             {
-                WindowMarginX = (double)WINDOW_MARGIN_X;
-                WindowMarginY = (double)WINDOW_MARGIN_Y;
+                WindowMarginX = WINDOW_MARGIN_X;
+                WindowMarginY = WINDOW_MARGIN_Y;
             }
             else
             {
-                WindowMarginX = (double)VERTICAL_WINDOW_MARGIN_X;
-                WindowMarginY = (double)VERTICAL_WINDOW_MARGIN_Y;
+                WindowMarginX = VERTICAL_WINDOW_MARGIN_X;
+                WindowMarginY = VERTICAL_WINDOW_MARGIN_Y;
             }            
         }
 
@@ -346,7 +346,7 @@ namespace KeypadUtility.Keyboard
                 // VirtualKeyへ渡すためのデータ
                 KeyViewModel.CLIENTINFO info = new KeyViewModel.CLIENTINFO();
                 info.name = name;
-                info.type = (int)btntype; ;
+                info.type = (int)btntype;
                 info.value = "";
                 info.extraInfo = "";
 
@@ -407,7 +407,7 @@ namespace KeypadUtility.Keyboard
                     {
                         Border child = KeyLayer.Children[i] as Border;
                         if (child != null)
-                            child.Background = (Brush)(isActive && values[i] ? Common.Const.BUTTON_BRUSH_PRESSED : Common.Const.BUTTON_BRUSH_NORMAL);
+                            child.Background = isActive && values[i] ? Common.Const.BUTTON_BRUSH_PRESSED : Common.Const.BUTTON_BRUSH_NORMAL;
                     }
                     catch { }
                 }

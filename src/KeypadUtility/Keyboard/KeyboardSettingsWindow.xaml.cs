@@ -73,7 +73,7 @@ namespace KeypadUtility.Keyboard
         // 1ストロークボタン
         private PenButtonViewModel _penButtonViewModel;
 
-        // PrenButtonLayerのインデックス
+        // PenButtonSettingComboBoxのインデックス
         private const int PEN_BUTTON_INDEX_OFF = 0; // OFFの順番
         private const int PEN_BUTTON_INDEX_ON = 1;  // ONの順番
 

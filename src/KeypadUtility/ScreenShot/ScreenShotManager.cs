@@ -43,7 +43,7 @@ namespace KeypadUtility.ScreenShot
         /// </summary>
         private const int PAINT_TOOL_BUFFER_SIZE = 1024;
         /// <summary>
-        /// FileWelcherが侵入不許可になっていた時のリトライ回数。
+        /// FileSystemWatcherが侵入不許可になっていた時のリトライ回数。
         /// </summary>
         private const int RETRY_FILE_WATCHER_COUNT = 3;
         /// <summary>
